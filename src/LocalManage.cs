@@ -423,7 +423,6 @@ namespace YouData
                 bookList = JsonConvert.DeserializeObject<List<Book>>(txt);
                 if (bookList != null && bookList.Count > 0)
                 {
-                    int count = bookList.Count;
                     //check
                     if (isCheck)
                     {
@@ -431,6 +430,7 @@ namespace YouData
                         // entries from bookList in place.
                         CheckBookList(bookList);
                     }
+                    int count = bookList.Count;
 
                     // Books whose chapter index is missing or unreadable are collected here and
                     // removed after the loop, so the loop never shifts the list it is indexing.
