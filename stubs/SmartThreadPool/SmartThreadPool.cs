@@ -119,7 +119,7 @@ namespace Amib.Threading
             readonly SmartThreadPool m_stp;
             readonly int m_concurrency;
             readonly WIGStartInfo m_startInfo;
-            readonly Queue<KeyValuePair<Action, object>> m_waiting = new Queue<KeyValuePair<Action, object>>();
+            readonly Queue<Action> m_waiting = new Queue<Action>();
             bool m_suspended;
             int m_running;
 
@@ -137,7 +137,20 @@ namespace Amib.Threading
             {
                 lock (m_waiting)
                 {
-                    m_waiting.Enqueue(new KeyValuePair<Action, object>(() => action(arg), arg));
+                    m_waiting.Enqueue(() =>
+                    {
+                        try
+                        {
+                            action(arg);
+                        }
+                        finally
+                        {
+                            if (m_startInfo.PostExecuteWorkItemCallback != null)
+                            {
+                                m_startInfo.PostExecuteWorkItemCallback(arg);
+                            }
+                        }
+                    });
                 }
                 Dispatch();
             }
@@ -159,23 +172,19 @@ namespace Amib.Threading
                     while (!m_suspended && m_running < m_concurrency && m_waiting.Count > 0)
                     {
                         m_running++;
-                        m_stp.QueueWorkItem<KeyValuePair<Action, object>>(Run, m_waiting.Dequeue());
+                        m_stp.QueueWorkItem<Action>(Run, m_waiting.Dequeue());
                     }
                 }
             }
 
-            void Run(KeyValuePair<Action, object> item)
+            void Run(Action item)
             {
                 try
                 {
-                    item.Key();
+                    item();
                 }
                 finally
                 {
-                    if (m_startInfo.PostExecuteWorkItemCallback != null)
-                    {
-                        m_startInfo.PostExecuteWorkItemCallback(item.Value);
-                    }
                     bool idle;
                     lock (m_waiting)
                     {
