@@ -416,11 +416,11 @@ namespace YouData
             string path = Path_books_db;
             //list
             List<Book> bookList = new List<Book>();
-            // A missing index leaves the empty list, so a first run starts with no books.
+            // A missing or empty index leaves the empty list, so a first run starts with no books.
             if (File.Exists(path))
             {
                 string txt = ReadGzipFile(LocalManage.Path_books_db);
-                bookList = JsonConvert.DeserializeObject<List<Book>>(txt);
+                bookList = JsonConvert.DeserializeObject<List<Book>>(txt) ?? new List<Book>();
                 if (bookList != null && bookList.Count > 0)
                 {
                     //check

@@ -25,6 +25,17 @@ namespace YouData.Tests
         }
 
         [Fact]
+        public void An_empty_index_loads_as_an_empty_library()
+        {
+            Save(NewBook("l-empty", "玄幻", "c1"));
+            File.WriteAllText(LocalManage.Path_books_db, "");
+
+            LocalManage.InitBooks(false);
+
+            Assert.Empty(LocalManage.Books);
+        }
+
+        [Fact]
         public void CleanChapterList_deletes_only_chapters_before_the_last_read()
         {
             Book book = NewBook("l-clean", "玄幻", "c1", "c2", "c3");
