@@ -505,7 +505,8 @@ namespace YouData
             }
 
             // Repeats are removed by reference after the scan, because removing inside the foreach
-            // would invalidate its enumerator; each one's BKey is passed to DeleteDirectoryByKey.
+            // would invalidate its enumerator; each one's BKey is passed to DeleteDirectoryByKey
+            // unless a kept book shares it.
             List<Book> check_books = bs.FindAll(b => b.IsReapter);
             int check_books_count = check_books.Count;
             if (check_books_count > 0)
@@ -515,8 +516,11 @@ namespace YouData
                     Book tmp_b = check_books[o];
                     //remove
                     bs.Remove(tmp_b);
-                    //clean
-                    LocalManage.DeleteDirectoryByKey(tmp_b.BKey);
+                    //clean: a kept book with the same BKey still uses that folder
+                    if (!bs.Exists(b => b.BKey == tmp_b.BKey))
+                    {
+                        LocalManage.DeleteDirectoryByKey(tmp_b.BKey);
+                    }
                 }
             }
         }

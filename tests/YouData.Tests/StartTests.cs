@@ -30,7 +30,8 @@ namespace YouData.Tests
 
             Assert.Equal(new[] { "c1", "c2" }, LocalManage.getByMd("s-kept").ChapterList.Select(c => c.CMD));
             Assert.False(File.Exists(read));
-            Assert.True(LocalManage.Books.Count(b => b.MD == "s-twice") <= 1);
+            Assert.Equal(1, LocalManage.Books.Count(b => b.MD == "s-twice"));
+            Assert.True(File.Exists(string.Format(LocalManage.Path_book_db, LocalManage.getByMd("s-twice").BKey)));
             Assert.False(LocalManage.isExistsByMd("s-nochapters"));
             string running = FileVersionInfo.GetVersionInfo(typeof(StartTests).Assembly.Location).FileVersion;
             Assert.Equal(running, LocalManage.Cfg.MyFileVersion);
