@@ -175,7 +175,7 @@ namespace YouData
                 //path file
                 string fp = string.Format(LocalManage.Path_book_db, BKey);
                 //lock
-                lock (fp)
+                lock (string.Intern(fp))
                 {
                     //obj
                     BookChapters bcs = new BookChapters();
@@ -244,11 +244,11 @@ namespace YouData
                     
                     byte[] imgBytes = new byte[length];
                     fs.Read(imgBytes, 0, length);
+                    fs.Close();
                     // The image is built from an in-memory copy of the bytes, because
                     // Image.FromStream needs its stream kept open for the image's lifetime; this
                     // lets the file be closed straight away.
                     book_cp = System.Drawing.Image.FromStream(new MemoryStream(imgBytes)); 
-                    fs.Close();
                 } 
             }
             return book_cp;

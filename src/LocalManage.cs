@@ -626,7 +626,7 @@ namespace YouData
             Regex reg3 = new Regex(@"<br[^>]*>", RegexOptions.IgnoreCase | RegexOptions.Multiline);
             // Removes non-breaking spaces and any remaining tag, e.g. <b>x</b> becomes x.
             Regex reg4 = new Regex(@"(\xa0)|(<[^>]+>)", RegexOptions.IgnoreCase | RegexOptions.Multiline);
-            Regex reg5 = new Regex(@"\n", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            Regex reg5 = new Regex(@"(?<!\r)\n", RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
             v = reg.Replace(v, "");
             v = reg2.Replace(v, "\r\n         ");
@@ -643,12 +643,13 @@ namespace YouData
         public static string getWatchString(System.TimeSpan ts)
         {
             // Seconds are rounded up when any milliseconds remain, e.g. 1 hour 2 minutes 3.5
-            // seconds gives 1小时2分4秒, and 2 minutes 0.2 seconds gives 2分1秒.
-            int s = ts.Seconds;
+            // seconds gives 1小时2分4秒, and 2 minutes 0.2 seconds gives 2分1秒; 59.5 seconds
+            // carries into the next minute.
             if (ts.Milliseconds > 0)
             {
-                s = s + 1;
+                ts = ts.Add(TimeSpan.FromMilliseconds(1000 - ts.Milliseconds));
             }
+            int s = ts.Seconds;
             // Larger units are left out when they are zero, so 45 seconds shows only 45秒.
             if (ts.Hours > 0)
             {
