@@ -232,15 +232,14 @@ namespace YouData
         /// </summary>
         public Image LoadCorver()
         {
-            Image book_cp = Resources.BookCover;
+            Image cover = Resources.BookCover;
             if (!string.IsNullOrEmpty(BKey))
             {
                 string pic = string.Format(LocalManage.Path_book_logo, BKey);
                 if (System.IO.File.Exists(pic))
                 {
                     FileStream fs = System.IO.File.OpenRead(pic);
-                    int length = 0;
-                    length = (int)fs.Length;
+                    int length = (int)fs.Length;
                     
                     byte[] imgBytes = new byte[length];
                     fs.Read(imgBytes, 0, length);
@@ -248,10 +247,10 @@ namespace YouData
                     // The image is built from an in-memory copy of the bytes, because
                     // Image.FromStream needs its stream kept open for the image's lifetime; this
                     // lets the file be closed straight away.
-                    book_cp = System.Drawing.Image.FromStream(new MemoryStream(imgBytes)); 
+                    cover = System.Drawing.Image.FromStream(new MemoryStream(imgBytes)); 
                 } 
             }
-            return book_cp;
+            return cover;
         }
         #endregion
 
@@ -264,16 +263,16 @@ namespace YouData
         public Chapter FindChapter(string cmd)
         {
             // Returns the first chapter with a matching CMD, or null for an empty cmd or no match.
-            Chapter findBook = null;
+            Chapter findChapter = null;
             if (LocalManage.Books.Count > 0 && !string.IsNullOrEmpty(cmd))
             {
-                findBook = this.ChapterList.Find(c => c.CMD == cmd);
-                if (findBook == null || string.IsNullOrEmpty(findBook.CMD))
+                findChapter = this.ChapterList.Find(c => c.CMD == cmd);
+                if (findChapter == null || string.IsNullOrEmpty(findChapter.CMD))
                 {
-                    findBook = null;
+                    findChapter = null;
                 }
             }
-            return findBook;
+            return findChapter;
         }
 
         /// <summary>
