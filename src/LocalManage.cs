@@ -168,7 +168,7 @@ namespace YouData
                 // GZip and UnGZip must see the same setting for stored files to round-trip.
                 if (IsZip)
                 {
-                    byte[] rawData = Encoding.UTF8.GetBytes(rawString.ToString());
+                    byte[] rawData = Encoding.UTF8.GetBytes(rawString);
                     MemoryStream ms = new MemoryStream();
                     // leaveOpen true keeps ms usable after the gzip stream is closed, and closing
                     // the gzip stream is needed to flush the final compressed block before
@@ -203,7 +203,7 @@ namespace YouData
                 {
                     // Expects the Base64 text produced by GZip; other content makes
                     // FromBase64String or the gzip reader throw.
-                    byte[] zippedData = Convert.FromBase64String(zippedString.ToString());
+                    byte[] zippedData = Convert.FromBase64String(zippedString);
                     MemoryStream ms = new MemoryStream(zippedData);
                     GZipStream compressedzipStream = new GZipStream(ms, CompressionMode.Decompress);
                     MemoryStream outBuffer = new MemoryStream();
