@@ -23,7 +23,6 @@ namespace YouData
         {
             update = "";
             status = "";
-            status = "";
             type = "";
             chapter = new List<Chapter>();
             book = new Book();
